@@ -64,7 +64,7 @@ namespace ImageToZeppOS_CLI
         [Option('c', "color", Required = false, Default = "ff000000", HelpText = "Указать цвет формата ARGB", MetaValue = "")]
         public string ArgColor { get; set; }
 
-        [Option('s', "size", Required = false, Default = "1024", HelpText = "Указать размер преобразуемой картинки", MetaValue = "")]
+        [Option('s', "size", Required = false, Default = 1024, HelpText = "Указать размер преобразуемой картинки", MetaValue = "")]
         public int ArgSize { get; set; }
 
         #endregion
@@ -75,10 +75,7 @@ namespace ImageToZeppOS_CLI
             MetaValue = "71,85,99,100,106")]
         public int ArgBbmHeight { get; set; }
 
-        /// <summary>
-        /// Shares the short name 'f' with Fix.
-        /// </summary>
-        [Option('f', "force", Default = false, Required = false, HelpText = "Игнорировать наличие добавленных поли-панелей в снэпшоте iqt", MetaValue = "")]
+        [Option("force", Default = false, Required = false, HelpText = "Игнорировать наличие добавленных поли-панелей в снэпшоте iqt", MetaValue = "")]
         public bool ArgForce { get; set; }
 
         #region Распаковать

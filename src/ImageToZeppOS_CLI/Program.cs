@@ -13,7 +13,7 @@ namespace ImageToZeppOS_CLI
     {
         /// <summary>
         /// Parses the mode and options, then converts every top-level subfolder of the input
-        /// directory in parallel.
+        /// directory in parallel, or the one file that -i names into the file that -o names.
         /// </summary>
         static void Main(string[] args)
         {
@@ -26,11 +26,6 @@ namespace ImageToZeppOS_CLI
             parserResult.WithParsed(options =>
             {
                 var sb = new StringBuilder();
-                var msgLines = HelpText.RenderParsingErrorsTextAsLines(parserResult, SentenceBuilder.Create().FormatError, SentenceBuilder.Create().FormatMutuallyExclusiveSetErrors, 0);
-                foreach (var line in msgLines)
-                {
-                    sb.AppendLine(line);
-                }
                 sb.AppendLine();
                 sb.AppendLine("ImagiToZEEP исходный код (v 4.0): https://code.example/imagetools/ImageToZeppOs - черновик канала в Telegram https://channel.example/ImageToZeppOS ");
                 sb.AppendLine("Использован ImageMagick https://imagemagick.org и magick.net C#, .NET SDK https://github.com/dlemstra/Magick.NET");
@@ -117,32 +112,42 @@ namespace ImageToZeppOS_CLI
                             // Output goes to output/<subfolder name>, so the folder layout of the
                             // input is mirrored one level deep.
                             outputDir = outputDir + "/" + tmp_Dir;
+                            Directory.CreateDirectory(outputDir);
 
                             if (options.Mode == "png-to-tga")
                             {
                                 Parallel.ForEach(Directory.EnumerateFiles(folderName, "*.png", SearchOption.AllDirectories), file =>
                                 {
-                                    Path.GetFileNameWithoutExtension(file);
+                                    string fileName = Path.GetFileNameWithoutExtension(file);
                                     Utils.Print($"{DateTime.Now.ToShortTimeString()}->{Path.GetFileName(file)}");
                                     string srcFilePath = Path.GetFullPath(file);
-                                    PngToTgaFile(srcFilePath, outputDir, (int)options.Fix);
+                                    Converter converter = new Converter();
+                                    converter.PngToTgaFile(srcFilePath, Path.Combine(outputDir, fileName + ".tga"), (int)options.Fix, options.HighQuality, options.BoundaryColorCount);
                                 });
                             }
                             else
                             {
                                 Parallel.ForEach(Directory.EnumerateFiles(folderName, "*.tga", SearchOption.AllDirectories), file =>
                                 {
-                                    Path.GetFileNameWithoutExtension(file);
+                                    string fileName = Path.GetFileNameWithoutExtension(file);
 
                                     Utils.Print($"{DateTime.Now.ToShortTimeString()}->{Path.GetFileName(file)}");
 
                                     string srcFilePath = Path.GetFullPath(file);
                                     Converter converter = new Converter();
-                                    converter.TgaToPngFile(srcFilePath, outputDir, (int)options.Fix);
+                                    converter.TgaToPngFile(srcFilePath, Path.Combine(outputDir, fileName + ".png"), (int)options.Fix);
                                 });
                             }
                         }
                     }
+                }
+                else if (File.Exists(inputDir))
+                {
+                    Converter converter = new Converter();
+                    if (options.Mode == "png-to-tga")
+                        converter.PngToTgaFile(options.ArgInputDir, options.ArgOutputDir, (int)options.Fix, options.HighQuality, options.BoundaryColorCount);
+                    else
+                        converter.TgaToPngFile(options.ArgInputDir, options.ArgOutputDir, (int)options.Fix);
                 }
                 Console.WriteLine(string.Format("Все файлы были успешно конвертированы. Время преобразования: {0}", Utils.GetRunTimeCode((DateTime.Now.Ticks - startTime) / TimeSpan.TicksPerMillisecond)));
 
@@ -218,36 +223,31 @@ namespace ImageToZeppOS_CLI
             }
         }
         /// <summary>
-        /// Deletes every TGA in the source's folder before converting, so sibling files running in
-        /// parallel can delete each other's output.
+        /// Deletes the source's own TGA, if any, before converting the PNG next to it.
         /// </summary>
         public static void PngToTgaFileFix(string srcFilePath)
         {
-            foreach (string file in Directory.EnumerateFiles(Path.GetDirectoryName(srcFilePath), "*.tga", SearchOption.TopDirectoryOnly))
-            {
-                File.Delete(file);
-            }
+            string newFilePath = Path.ChangeExtension(srcFilePath, ".tga");
+            File.Delete(newFilePath);
 
             Converter converter = new Converter();
             converter.PngToTgaFile(
                 srcFilePath,
-                Path.GetDirectoryName(srcFilePath)
+                newFilePath
             );
         }
         /// <summary>
-        /// Deletes every PNG in the source's folder before converting the TGA next to it.
+        /// Deletes the source's own PNG, if any, before converting the TGA next to it.
         /// </summary>
         public static void TgaToPngFileFix(string srcFilePath)
         {
-            foreach (string file in Directory.EnumerateFiles(Path.GetDirectoryName(srcFilePath), "*.png", SearchOption.TopDirectoryOnly))
-            {
-                File.Delete(file);
-            }
+            string newFilePath = Path.ChangeExtension(srcFilePath, ".png");
+            File.Delete(newFilePath);
 
             Converter converter = new Converter();
             converter.TgaToPngFile(
                 srcFilePath, 
-                Path.GetDirectoryName(srcFilePath)
+                newFilePath
             );
         }
     }
