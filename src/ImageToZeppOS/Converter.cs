@@ -73,8 +73,10 @@ namespace ImageToZeppOS
 
                         // The stream is closed before the move, so the target can be deleted and
                         // replaced even when it is the source file.
+                        // It is deleted only when a temp file was written, so a failed decode keeps
+                        // the source.
                         stream.Close();
-                        if (File.Exists(newFileNameFull))
+                        if (File.Exists(newFileNameFull) && File.Exists(newFileNameFull + "itztmp"))
                             File.Delete(newFileNameFull);
                         File.Move(newFileNameFull + "itztmp", newFileNameFull);
                     }
@@ -296,12 +298,15 @@ namespace ImageToZeppOS
 
                     if (ImageWidth != width)
                     {
-                        Bitmap source = image.ToBitmap();
-                        Bitmap padded = new Bitmap(width, height);
-                        // The source is drawn at the top-left. The added columns on the right keep
-                        // the new Bitmap's initial transparent pixels.
-                        Graphics.FromImage(padded).DrawImage(source, 0, 0, source.Width, source.Height);
-                        image = new MagickImage(padded);
+                        using (Bitmap source = image.ToBitmap())
+                        using (Bitmap padded = new Bitmap(width, height))
+                        using (Graphics graphics = Graphics.FromImage(padded))
+                        {
+                            // The source is drawn at the top-left. The added columns on the right
+                            // keep the new Bitmap's initial transparent pixels.
+                            graphics.DrawImage(source, 0, 0, source.Width, source.Height);
+                            image = new MagickImage(padded);
+                        }
                     }
                 }
 
@@ -589,6 +594,9 @@ namespace ImageToZeppOS
                 if (File.Exists(filePath))
                 {
                     ImageAutoDetectReadFormat(filePath, filePath + "_temp", fix_color);
+                    // A file that failed to decode has no "_temp" and is kept as it is.
+                    if (!File.Exists(filePath + "_temp"))
+                        continue;
                     if (File.Exists(filePath))
                         File.Delete(filePath);
                     File.Move(filePath + "_temp", filePath);
@@ -606,6 +614,9 @@ namespace ImageToZeppOS
                 if (File.Exists(filePath))
                 {
                     ImageAutoDetectBestFormat(filePath, filePath + "_temp", fixSize, fix_color, null, 256);
+                    // A file that failed to convert has no "_temp" and is kept as it is.
+                    if (!File.Exists(filePath + "_temp"))
+                        continue;
                     if (File.Exists(filePath))
                         File.Delete(filePath);
                     File.Move(filePath + "_temp", filePath);

@@ -187,16 +187,16 @@ namespace ImageToZeppOS_CLI
         }
 
         /// <summary>
-        /// Chains conversions through the temp files 1.png to 7.png and srcFilePath + "itztmp".
-        /// Each step reads the previous step's output, so the order matters.
+        /// Chains conversions through the temp files srcFilePath + "itztmp1.png" to "itztmp7.png",
+        /// named after the source so that parallel calls do not share them. Each step reads the
+        /// previous step's output, so the order matters.
         /// </summary>
         public static void PngToTgaFile(string srcFilePath, string newFilePath, int fix_color = 1)
         {
             Utils.Print($"{Path.GetFileName(srcFilePath)}");
             
             string srcFilePath_temp = srcFilePath + "itztmp";
-            // The "\\" separators tie these paths to Windows.
-            string[] files_temp = { newFilePath + "\\itztmp\\1.png", newFilePath + "\\itztmp\\2.png", newFilePath + "\\itztmp\\3.png", newFilePath + "\\itztmp\\4.png", newFilePath + "\\itztmp\\5.png", newFilePath + "\\itztmp\\6.png", newFilePath + "\\itztmp\\7.png", srcFilePath_temp };
+            string[] files_temp = { srcFilePath_temp + "1.png", srcFilePath_temp + "2.png", srcFilePath_temp + "3.png", srcFilePath_temp + "4.png", srcFilePath_temp + "5.png", srcFilePath_temp + "6.png", srcFilePath_temp + "7.png", srcFilePath_temp };
             
             Console.WriteLine("srcFilePath " + srcFilePath);
             Console.WriteLine("srcFilePath_temp " + srcFilePath_temp);

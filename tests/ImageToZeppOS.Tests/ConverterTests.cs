@@ -70,6 +70,8 @@ namespace ImageToZeppOS.Tests
         {
             string a = Images.WritePng(Path.Combine(folder, "a.png"));
             string b = Images.WritePng(Path.Combine(folder, "sub", "b.png"));
+            string bad = Path.Combine(folder, "sub", "bad.png");
+            File.WriteAllText(bad, "not an image");
 
             new Converter().PngToTgaDir(folder, 1);
             Assert.All(new[] { a, b }, file => Assert.Equal("SOMH", Encoding.ASCII.GetString(File.ReadAllBytes(file), 18, 4)));
@@ -77,15 +79,18 @@ namespace ImageToZeppOS.Tests
             new Converter().TgaToPngDir(folder, 1);
             Images.AssertStripes(a);
             Images.AssertStripes(b);
-            Assert.Equal(2, Directory.GetFiles(folder, "*", SearchOption.AllDirectories).Length);
+            Assert.Equal("not an image", File.ReadAllText(bad));
+            Assert.Equal(3, Directory.GetFiles(folder, "*", SearchOption.AllDirectories).Length);
         }
 
-        [Fact]
-        public void FileThatIsNotTgaIsReportedAndNothingWritten()
+        [Theory]
+        [InlineData("bad.png")]
+        [InlineData(null)]
+        public void FileThatIsNotTgaIsReportedAndNothingWritten(string targetName)
         {
             string source = Path.Combine(folder, "bad.tga");
             File.WriteAllBytes(source, Encoding.ASCII.GetBytes("this is not a TGA file at all"));
-            string target = Path.Combine(folder, "bad.png");
+            string target = targetName == null ? null : Path.Combine(folder, targetName);
             TextWriter console = Console.Out;
             StringWriter output = new StringWriter();
             Console.SetOut(output);

@@ -37,11 +37,12 @@ namespace ImageToZeppOS.Tests
             Images.WritePng(At("images", "set1", "a.png"));
             Images.WritePng(At("images", "set1", "sub", "b.png"), 30, 12);
 
-            Run("png-to-tga", "-i", "images", "-o", "output", "-f", "1");
-            Assert.True(File.Exists(At("output", "set1", "a.tga")));
+            // Fix 2 keeps the stored width at 20, where the other modes pad it to 32.
+            Run("png-to-tga", "-i", "images", "-o", "output", "-f", "2");
+            Assert.Equal(20, BitConverter.ToUInt16(File.ReadAllBytes(At("output", "set1", "a.tga")), 12));
             Assert.True(File.Exists(At("output", "set1", "b.tga")));
 
-            Run("tga-to-png", "-i", "output", "-o", "back", "-f", "1");
+            Run("tga-to-png", "-i", "output", "-o", "back", "-f", "2");
             Images.AssertStripes(At("back", "set1", "a.png"));
             Images.AssertStripes(At("back", "set1", "b.png"), 30, 12);
         }
