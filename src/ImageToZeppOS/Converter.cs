@@ -73,8 +73,8 @@ namespace ImageToZeppOS
 
                         // The stream is closed before the move, so the target can be deleted and
                         // replaced even when it is the source file.
-                        // It is deleted only when a temp file was written, so a failed decode keeps
-                        // the source.
+                        // The target is deleted only when the temp file was written, so a failed
+                        // decode keeps the source.
                         stream.Close();
                         if (File.Exists(newFileNameFull) && File.Exists(newFileNameFull + "itztmp"))
                             File.Delete(newFileNameFull);

@@ -37,7 +37,7 @@ namespace ImageToZeppOS.Tests
             Images.WritePng(At("images", "set1", "a.png"));
             Images.WritePng(At("images", "set1", "sub", "b.png"), 30, 12);
 
-            // Fix 2 keeps the stored width at 20, where the other modes pad it to 32.
+            // Fix 2 keeps the stored width at 20, where fix 1 pads it to 32.
             Run("png-to-tga", "-i", "images", "-o", "output", "-f", "2");
             Assert.Equal(20, BitConverter.ToUInt16(File.ReadAllBytes(At("output", "set1", "a.tga")), 12));
             Assert.True(File.Exists(At("output", "set1", "b.tga")));
