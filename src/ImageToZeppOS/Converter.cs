@@ -402,7 +402,6 @@ namespace ImageToZeppOS
                         ImageDescription description = new ImageDescription(buffer, header.GetImageIDLength());
                         byte imageIdLength = header.GetImageIDLength();
                         Image_data imageData = new Image_data(buffer, 18 + imageIdLength);
-                        new Footer();
 
                         header.SetImageIDLength(46);
                         description.SetSize(46, imageWidth);
@@ -539,7 +538,6 @@ namespace ImageToZeppOS
                         // Pixel data starts after the 18-byte header, the ID, and the old colour
                         // map.
                         Image_data imageData = new Image_data(buffer, 18 + imageIdLength + colorMapLength);
-                        new Footer();
 
                         header.SetImageIDLength(46);
                         description.SetSize(46, ImageWidth);

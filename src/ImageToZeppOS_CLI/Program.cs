@@ -77,8 +77,6 @@ namespace ImageToZeppOS_CLI
                             {
                                 Parallel.ForEach(Directory.EnumerateFiles(folderName, "*.png", SearchOption.AllDirectories), file =>
                                 {
-                                    Path.GetFileNameWithoutExtension(file);
-
                                     Utils.Print($"{DateTime.Now.ToShortTimeString()}->{Path.GetFileName(file)}");
 
                                     string srcFilePath = Path.GetFullPath(file);
@@ -90,8 +88,6 @@ namespace ImageToZeppOS_CLI
                             {
                                 Parallel.ForEach(Directory.EnumerateFiles(folderName, "*.tga", SearchOption.AllDirectories), file =>
                                 {
-                                    Path.GetFileNameWithoutExtension(file);
-
                                     Utils.Print($"{DateTime.Now.ToShortTimeString()}->{Path.GetFileName(file)}");
 
                                     string srcFilePath = Path.GetFullPath(file);
