@@ -104,10 +104,9 @@ namespace ImageToZeppOS_CLI
                             var get_dir = String.Concat(folderName, "/");
                             var Folder = new DirectoryInfo(get_dir);
                             string outputDir = options.ArgOutputDir ?? "output";
-                            var tmp_Dir = Folder.Name;
                             // Output goes to output/<subfolder name>, so the folder layout of the
                             // input is mirrored one level deep.
-                            outputDir = outputDir + "/" + tmp_Dir;
+                            outputDir = outputDir + "/" + Folder.Name;
                             Directory.CreateDirectory(outputDir);
 
                             if (options.Mode == "png-to-tga")
@@ -118,7 +117,7 @@ namespace ImageToZeppOS_CLI
                                     Utils.Print($"{DateTime.Now.ToShortTimeString()}->{Path.GetFileName(file)}");
                                     string srcFilePath = Path.GetFullPath(file);
                                     Converter converter = new Converter();
-                                    converter.PngToTgaFile(srcFilePath, Path.Combine(outputDir, fileName + ".tga"), (int)options.Fix, options.HighQuality, options.BoundaryColorCount);
+                                    converter.PngToTgaFile(srcFilePath, Path.Combine(outputDir, fileName + ".tga"), options.Fix, options.HighQuality, options.BoundaryColorCount);
                                 });
                             }
                             else
@@ -131,7 +130,7 @@ namespace ImageToZeppOS_CLI
 
                                     string srcFilePath = Path.GetFullPath(file);
                                     Converter converter = new Converter();
-                                    converter.TgaToPngFile(srcFilePath, Path.Combine(outputDir, fileName + ".png"), (int)options.Fix);
+                                    converter.TgaToPngFile(srcFilePath, Path.Combine(outputDir, fileName + ".png"), options.Fix);
                                 });
                             }
                         }
@@ -141,9 +140,9 @@ namespace ImageToZeppOS_CLI
                 {
                     Converter converter = new Converter();
                     if (options.Mode == "png-to-tga")
-                        converter.PngToTgaFile(options.ArgInputDir, options.ArgOutputDir, (int)options.Fix, options.HighQuality, options.BoundaryColorCount);
+                        converter.PngToTgaFile(options.ArgInputDir, options.ArgOutputDir, options.Fix, options.HighQuality, options.BoundaryColorCount);
                     else
-                        converter.TgaToPngFile(options.ArgInputDir, options.ArgOutputDir, (int)options.Fix);
+                        converter.TgaToPngFile(options.ArgInputDir, options.ArgOutputDir, options.Fix);
                 }
                 Console.WriteLine(string.Format("Все файлы были успешно конвертированы. Время преобразования: {0}", Utils.GetRunTimeCode((DateTime.Now.Ticks - startTime) / TimeSpan.TicksPerMillisecond)));
 
