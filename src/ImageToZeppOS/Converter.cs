@@ -548,7 +548,7 @@ namespace ImageToZeppOS
                         byte newEntrySize = 32;
                         colorMap.RestoreColor(colorMapList);
                         colorMap.ColorsFix(colorsFix, newColorMapCount, newEntrySize, fix_color);
-                        header.SetColorMapEntrySize(32);
+                        header.SetColorMapEntrySize(newEntrySize);
 
                         byte[] newFile = new byte[18 + header.GetImageIDLength() + colorMap._colorMap.Length + imageData._imageData.Length];
                         header._header.CopyTo(newFile, 0);
